@@ -1,0 +1,9 @@
+namespace lanteto.IO.Digital
+{
+    /// <summary>
+    /// This class has no members.
+    /// </summary>
+    class VirtualWire
+    {
+    }
+}
