@@ -29,9 +29,8 @@ namespace lanteto.IO.Digital
 
         public override void ForceBitStatus(int Canale, bool StatoDaMettere)
         {
-            // The bit is set from the channel's Stato, not from StatoDaMettere.
             if (!statoCanaliSimulatore[Canale].IsInput && statoCanaliSimulatore[Canale].Usato)
-                bitIO[Canale].CopyState(IOSide.Inside, statoCanaliSimulatore[Canale].Stato);
+                bitIO[Canale].CopyState(IOSide.Inside, StatoDaMettere);
         }
 
         public override void WriteAllOutputs()
