@@ -21,7 +21,7 @@ namespace lanteto.IO.Digital
     public class DigitalCounter
     {
         public System.Boolean Usato;
-        public System.Boolean Conteggio;
+        public System.Int32 Conteggio;
         public System.Int32 Colore;
         public System.String Descrizione;
         public System.String CanaleFisico;
@@ -78,8 +78,7 @@ namespace lanteto.IO.Digital
         }
         public override void Read(DigitalCounter contatore)
         {
-            // The count is read but discarded, so the DigitalCounter is left as it was.
-            usbe.ReadCounter(System.Convert.ToInt32(contatore.CanaleFisico));
+            contatore.Conteggio = usbe.ReadCounter(System.Convert.ToInt32(contatore.CanaleFisico));
         }
         #endregion
     }
