@@ -152,7 +152,7 @@ namespace lanteto.IO.Digital
 
         public byte InByteLPT()
         {
-            byte aByte, InByte = 0;
+            byte aByte, InByte = In(addrStatusReg);
             InByte &= 0xB8;
             if ((byte)(InByte & 0x80) != 0)
             {
@@ -299,7 +299,7 @@ namespace lanteto.IO.Digital
             }
             Out(this.addrDataReg, DataRegister);
             // After a pass in which every control channel was an input, the control byte is no
-            // longer rebuilt, yet it is still inverted and written out again below.
+            // longer rebuilt, and the cached byte is written out again below.
             if (!GiaPassatoWriteAllOutputs || !TuttiInput)
             {
                 TuttiInput = true;
@@ -318,9 +318,8 @@ namespace lanteto.IO.Digital
                         ControlRegister |= ZeroesMask[x - 16];
                 }
             }
-            // Inverting bits 0, 1 and 3 turns logic levels into the raw register values.
-            ControlRegister ^= 0xB;
-            Out(this.addrControlReg, this.ControlRegister);
+            // OutLPT inverts bits 0, 1 and 3, turning logic levels into the raw register values.
+            OutLPT(2, this.ControlRegister);
         }
         public override void ForceBitStatus(int Canale, bool StatoDaMettere)
         {
@@ -340,19 +339,11 @@ namespace lanteto.IO.Digital
             }
             else if ((Canale >= 15) & (Canale <= 0x13))
             {
-                this.ControlRegister = 0;
-                for (short x = 16; x < 19; x += 1)
-                {
-                    if (statoCanaliSimulatore[x].Usato && !statoCanaliSimulatore[x].IsInput)
-                    {
-                        if (StatoDaMettere)
-                            this.ControlRegister |= ZeroesMask[x - 16];
-                        else
-                            this.ControlRegister |= ZeroesMask[x - 16];
-                    }
-                }
-                this.ControlRegister ^= 0xB;
-                Out(this.addrControlReg, this.ControlRegister);
+                if (StatoDaMettere)
+                    this.ControlRegister |= ZeroesMask[Canale - 16];
+                else
+                    this.ControlRegister &= OnesMask[Canale - 16];
+                OutLPT(2, this.ControlRegister);
             }
         }
 
@@ -369,10 +360,7 @@ namespace lanteto.IO.Digital
                     break;
                 case LPTports.ControlRegister:
                     this.ControlRegister |= ZeroesMask[numeroBit];
-                    // The cached ControlRegister ends up holding the inverted raw byte, so a later
-                    // call applies the inversion to that value again.
-                    this.ControlRegister ^= 0xB;
-                    Out(this.addrControlReg, ControlRegister);
+                    OutLPT(2, ControlRegister);
                     break;
             }
         }
@@ -386,8 +374,7 @@ namespace lanteto.IO.Digital
                     break;
                 case LPTports.ControlRegister:
                     ControlRegister &= OnesMask[numeroBit];
-                    ControlRegister ^= 0xB;
-                    Out(this.addrControlReg, ControlRegister);
+                    OutLPT(2, ControlRegister);
                     break;
             }
         }
@@ -401,8 +388,7 @@ namespace lanteto.IO.Digital
                     break;
                 case LPTports.ControlRegister:
                     ControlRegister ^= ZeroesMask[numeroBit];
-                    ControlRegister ^= 0xB;
-                    Out(this.addrControlReg, ControlRegister);
+                    OutLPT(2, ControlRegister);
                     break;
             }
         }
