@@ -73,11 +73,13 @@ namespace lanteto.IO.Digital
 
         public override void Reset(DigitalCounter contatore)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             // CanaleFisico must hold a decimal integer, or Convert throws FormatException.
             usbe.ResetCounter(System.Convert.ToInt32(contatore.CanaleFisico));
         }
         public override void Read(DigitalCounter contatore)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             contatore.Conteggio = usbe.ReadCounter(System.Convert.ToInt32(contatore.CanaleFisico));
         }
         #endregion

@@ -48,6 +48,7 @@ namespace lanteto.IO.Digital
 
         public override void ReadAllInputs()
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             StatoIngressi = usbe.ReadAllDigital();
 
             // For example board 1 covers channels 16 to 31, and its inputs are channels 27 to 31.
@@ -66,6 +67,7 @@ namespace lanteto.IO.Digital
 
         public override void WriteAllOutputs()
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             int indiceInizioScheda = indirizzoScheda * 16;
             StatoUscite = 0;
             for (int x = indiceInizioScheda; x < indiceInizioScheda + 8; x += 1)
@@ -84,6 +86,7 @@ namespace lanteto.IO.Digital
         /// </summary>
         public override void ForceBitStatus(int Canale, bool StatoDaMettere)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             if (StatoDaMettere)
                 StatoUscite |= ZeroesMask[Canale];
             else
@@ -93,18 +96,21 @@ namespace lanteto.IO.Digital
 
         public void SetBit(int numeroBit)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             StatoUscite |= ZeroesMask[numeroBit];
             usbe.SetDigitalChannel(numeroBit);
         }
         
         public void ResetBit(int numeroBit)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             StatoUscite &= OnesMask[numeroBit];
             usbe.ClearDigitalChannel(numeroBit);
         }
         
         public void ToggleBit(int numeroBit)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             StatoUscite ^= ZeroesMask[numeroBit];
             // The cached word decides the direction, so it must match the board for the toggle to
             // be correct.
@@ -119,6 +125,7 @@ namespace lanteto.IO.Digital
         }
         public bool TestBit(int numeroBit)
         {
+            usbe.SetCurrentDevice(indirizzoScheda);
             return usbe.ReadDigitalChannel(numeroBit);
         }
     }

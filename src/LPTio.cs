@@ -86,8 +86,7 @@ namespace lanteto.IO.Digital
             }
             else if (BaseAddress.Contains("LPT"))
             {
-                // A number other than 1, 2 or 3 stores LptNO but leaves every register address
-                // unchanged.
+                // A number other than 1, 2 or 3 throws ArgumentOutOfRangeException.
                 LPTnumber = Convert.ToInt16(BaseAddress.Replace("LPT", ""));
             }
             else
@@ -144,6 +143,8 @@ namespace lanteto.IO.Digital
                     case 3:
                         BaseAddress = 0x3BC;
                         break;
+                    default:
+                        throw new ArgumentOutOfRangeException("value");
                 }
             }
             get { return LptNO; }

@@ -1,13 +1,19 @@
 /* Stand-in for k8055D.dll, the USB I/O board's driver: these machines have no board, so one
-   board lives in memory, with 8 output bits, 5 input bits and counters 1 and 2, which count the
-   0-to-1 changes of input bits 0 and 1. Channel numbers are 0-based. SetInputPins and
-   ReadOutputPins stand for the board's pins, for tests and the example only. */
+   board lives in memory, opened and selected by any address from 0 to 3, with 8 output bits,
+   5 input bits and counters 1 and 2, which count the 0-to-1 changes of input bits 0 and 1.
+   Channel numbers are 0-based. SetInputPins and ReadOutputPins stand for the board's pins, for
+   tests and the example only. */
 
 static int outputs;
 static int inputs;
 static int counters[3];
 
 int OpenDevice(int address)
+{
+    return (address >= 0 && address <= 3) ? address : -1;
+}
+
+int SetCurrentDevice(int address)
 {
     return (address >= 0 && address <= 3) ? address : -1;
 }

@@ -36,12 +36,13 @@ namespace lanteto.IO.Digital.Tests
         }
 
         [Theory]
-        [InlineData("0xZZ")]
-        [InlineData("LPTx")]
-        [InlineData("porta")]
-        public void Constructor_RejectsTextThatDoesNotParse(string indirizzo)
+        [InlineData("0xZZ", typeof(FormatException))]
+        [InlineData("LPTx", typeof(FormatException))]
+        [InlineData("porta", typeof(FormatException))]
+        [InlineData("LPT4", typeof(ArgumentOutOfRangeException))]
+        public void Constructor_RejectsTextThatNamesNoPort(string indirizzo, Type eccezione)
         {
-            Assert.Throws<FormatException>(() => new LPTio(Banco.Tavola(20), indirizzo));
+            Assert.Throws(eccezione, () => new LPTio(Banco.Tavola(20), indirizzo));
         }
 
         [Fact]
