@@ -15,7 +15,7 @@ int OpenDevice(int address)
 
 int SetCurrentDevice(int address)
 {
-    return (address >= 0 && address <= 3) ? address : -1;
+    return OpenDevice(address);
 }
 
 void Version(void)
