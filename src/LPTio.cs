@@ -155,7 +155,7 @@ namespace lanteto.IO.Digital
         {
             byte aByte, InByte = In(addrStatusReg);
             InByte &= 0xB8;
-            if ((byte)(InByte & 0x80) != 0)
+            if ((InByte & 0x80) != 0)
             {
                 InByte <<= 1;
                 InByte |= 0x80;
@@ -211,8 +211,6 @@ namespace lanteto.IO.Digital
                     //attenzione status è input
                     break;
                 case 2:
-                    // Masking with 0xFF does not change a byte.
-                    NO &= 0xFF;
                     // Flipping bits 0, 1 and 3 cancels the inversion of those control lines, so a
                     // 1 given here drives the pin high.
                     NO ^= 0xB;
@@ -235,15 +233,15 @@ namespace lanteto.IO.Digital
             {
                 // port D0-D7 non ho ancora definito altre funzioni
             }
-            else if ((BitLPT >= 0x8) & (BitLPT <= 15))
+            else if ((BitLPT >= 8) & (BitLPT <= 15))
             {
                 aByte = InLPT(1);
-                retVal = ((aByte & ZeroesMask[(BitLPT - 8)]) != 0);
+                retVal = ((aByte & ZeroesMask[BitLPT - 8]) != 0);
             }
-            else if ((BitLPT >= 0xF) & (BitLPT <= 0x13))
+            else if ((BitLPT >= 16) & (BitLPT <= 19))
             {
                 aByte = InLPT(2);
-                retVal = ((aByte & ZeroesMask[(BitLPT - 16)]) != 0);
+                retVal = ((aByte & ZeroesMask[BitLPT - 16]) != 0);
             }
             return retVal;
         }
@@ -265,8 +263,7 @@ namespace lanteto.IO.Digital
                 // The channel table must hold at least 20 entries, or this indexing throws.
                 if (statoCanaliSimulatore[y].IsInput && !statoCanaliSimulatore[y].Manuale)
                 {
-                    var z = (byte)(StatusByte & ZeroesMask[y - 8]);
-                    if (z == 0)
+                    if ((StatusByte & ZeroesMask[y - 8]) == 0)
                         statoCanaliSimulatore[y].Stato = false;
                     else
                         statoCanaliSimulatore[y].Stato = true;
@@ -278,8 +275,7 @@ namespace lanteto.IO.Digital
             {
                 if (statoCanaliSimulatore[y].IsInput && !statoCanaliSimulatore[y].Manuale)
                 {
-                    var z = (byte)(StatusByte & ZeroesMask[y - 16]);
-                    if (z == 0)
+                    if ((StatusByte & ZeroesMask[y - 16]) == 0)
                         statoCanaliSimulatore[y].Stato = false;
                     else
                         statoCanaliSimulatore[y].Stato = true;
@@ -338,7 +334,7 @@ namespace lanteto.IO.Digital
                 // Status channels are inputs and cannot be driven.
                 return;
             }
-            else if ((Canale >= 15) & (Canale <= 0x13))
+            else if ((Canale >= 16) & (Canale <= 19))
             {
                 if (StatoDaMettere)
                     this.ControlRegister |= ZeroesMask[Canale - 16];
