@@ -137,8 +137,8 @@ namespace lanteto.IO.Digital
         public bool ReadState(IOSide Side)
         {
             //if output floating and inside, return random value
-            if ((bit.Direction == IODirection.OutputFloating && Side == IOSide.Inside))
-                return (casuale.Next(2) == 0) ? true : false;
+            if (bit.Direction == IODirection.OutputFloating && Side == IOSide.Inside)
+                return casuale.Next(2) == 0;
             //otherwise return bit's value
             else
                 return bit.State;

@@ -60,7 +60,7 @@ namespace lanteto.IO.Digital
                 {
                         // An input reads true when its bit is 0, which makes the input logic
                         // inverted.
-                        statoCanaliSimulatore[indPhys].Stato = ((StatoIngressi & ZeroesMask[(indPhys - indiceInizioCollegamentiInput)]) == 0);
+                        statoCanaliSimulatore[indPhys].Stato = ((StatoIngressi & ZeroesMask[indPhys - indiceInizioCollegamentiInput]) == 0);
                 }
             }
         }
